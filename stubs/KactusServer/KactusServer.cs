@@ -41,6 +41,11 @@ namespace KactusServer
             return Convert.ToString(value);
         }
 
+        static bool Empty(object[] items)
+        {
+            return items == null || items.Length == 0 || string.IsNullOrEmpty(Text(items[0]));
+        }
+
         void Log(string operation, params object[] args)
         {
             string line = operation + " " + string.Join(" ", args.Select(Text));
@@ -56,7 +61,7 @@ namespace KactusServer
             Log("ProgramLogin", new object[] { pDataIN });
             pDataOUT = pDataIN;
             pStError = "";
-            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(Text(pDataIN[0])))
+            if (Empty(pDataIN))
             {
                 pStError = "Usuario no válido";
                 return 1;
@@ -165,7 +170,7 @@ namespace KactusServer
             Log("EjecutarSQL", new object[] { pDataIN });
             pDataOUT = pDataIN;
             pStError = "";
-            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(Text(pDataIN[0])))
+            if (Empty(pDataIN))
             {
                 pStError = "Sentencia vacía";
                 return 1;
