@@ -20,7 +20,7 @@ namespace KactusServer
         public static ServiceHost Open(int port)
         {
             ServiceHost host = new ServiceHost(typeof(KactusServer));
-            host.AddServiceEndpoint(typeof(IKNmLssecWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KNmLssecWCF");
+            host.AddServiceEndpoint(typeof(IKNmLssecWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + port + "/KNmLssecWCF");
             host.Open();
             return host;
         }

@@ -1,7 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.ServiceModel;
 using KNmLssecBD;
 using Xunit;
@@ -144,6 +147,7 @@ namespace KNmLssecBD.Tests
             KNmLssec kactus = Connect();
             object ownerData = null, parameters = DBNull.Value, dataOut;
             int errorCount, recsOut;
+            string error;
             kactus.AS_ApplyUpdates("TURNOS", "1;Noche", 0, out errorCount, ref ownerData);
             host.Close();
             host = Server.Open(port);
@@ -155,6 +159,37 @@ namespace KNmLssecBD.Tests
             host = Server.Open(port);
             Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => kactus.Generic(new object[] { "a" }, out dataOut)).Message);
             kactus.Dispose();
+
+            kactus = Connect();
+            TimesOut(kactus, "AS_ApplyUpdates TURNOS 2;Tarde 0 ", () => kactus.AS_ApplyUpdates("TURNOS", "2;Tarde", 0, out errorCount, ref ownerData));
+            TimesOut(kactus, "EjecutarSQL UPDATE 9", () => kactus.EjecutarSQL(new object[] { "UPDATE 9" }, out dataOut, out error));
+            kactus.Dispose();
+        }
+
+        // The server carries out the call, then the client times out as if the answer never came back.
+        static void TimesOut(KNmLssec kactus, string call, Action send)
+        {
+            FieldInfo com = typeof(KNmLssec).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            com.SetValue(kactus, new TimingOut(com.GetValue(kactus)).GetTransparentProxy());
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(send).Message);
+            Assert.Single(Server.Calls.FindAll(line => line == call));
+        }
+
+        class TimingOut : RealProxy
+        {
+            readonly object channel;
+
+            public TimingOut(object channel) : base(typeof(ServiceReference.IKNmLssecWCF))
+            {
+                this.channel = channel;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)message;
+                call.MethodBase.Invoke(channel, call.Args);
+                return new ReturnMessage(new TimeoutException(), call);
+            }
         }
 
         [Fact]

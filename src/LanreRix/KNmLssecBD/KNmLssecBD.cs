@@ -45,14 +45,10 @@ namespace KNmLssecBD
                 else
                     return retValue;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                object retValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (retValue == null)
-                    return DBNull.Value;
-                else
-                    return retValue;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -467,14 +463,10 @@ namespace KNmLssecBD
                 pDataOUT = arrayDataOUT;
                 return retOUT;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                object[] arrayDataIN = (object[])pDataIN;
-                object[] arrayDataOUT;
-                int retOUT = com.EjecutarSQL(arrayDataIN, out arrayDataOUT, out pStError);
-                pDataOUT = arrayDataOUT;
-                return retOUT;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {

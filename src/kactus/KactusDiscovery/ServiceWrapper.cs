@@ -9,7 +9,7 @@ namespace KactusDiscovery
         public ServiceWrapper(string server, string port)
         {
             string address = "net.tcp://" + server + ":" + port + "/" + typeof(T).Name.Substring(1);
-            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address).CreateChannel();
+            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), address).CreateChannel();
         }
     }
 }
