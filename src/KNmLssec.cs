@@ -17,7 +17,7 @@ namespace KNmLssecBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA, g_valueB;
+        string g_server, g_port;
 
 
 
@@ -234,11 +234,11 @@ namespace KNmLssecBD
 
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<KNmLssecBD.ServiceReference.IKNmLssecWCF>(valueA, valueB).Channel;
+            g_server = server;
+            g_port = port;
+            com = new ServiceWrapper<KNmLssecBD.ServiceReference.IKNmLssecWCF>(server, port).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -476,7 +476,7 @@ namespace KNmLssecBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA,g_valueB);
+            this.Set_Appserver(g_server,g_port);
 
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
