@@ -393,8 +393,7 @@ namespace KNmLssecBD
             try
             {
                 object[] arrayDataIN = (object[])pDataIN;
-                int retOUT = com.GenerarRMT(arrayDataIN);
-                return retOUT;
+                return com.GenerarRMT(arrayDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
